@@ -819,7 +819,7 @@ public class TTDisplayManager : KGFObject, IInitializable, IDisplayManager, ITic
             if (TTGlobals.GetSetting(TTSetting.CanvasResolutionAuto, false))
             {
                 Vector2 canvasResolution = GetCanvasResolutionForAutoMode();
-                int canvasResolutionHeight = Mathf.RoundToInt(canvasResolution.x);
+                int canvasResolutionHeight = Mathf.RoundToInt(canvasResolution.y);
                 // Aspect is width over height, for example 1920 / 1080 ≈ 1.778.
                 float canvasAspect = canvasResolution.x / canvasResolution.y;
 

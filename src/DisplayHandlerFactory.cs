@@ -1,0 +1,7 @@
+public static class DisplayHandlerFactory
+{
+    public static DisplayHandlingService CreateHandler()
+    {
+        return new DisplayHandlingService();
+    }
+}

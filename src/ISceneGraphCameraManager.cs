@@ -1,0 +1,5 @@
+public interface ISceneGraphCameraManager
+{
+    bool ViewportCameraActive();
+    void SetViewportCameraActive(bool active);
+}

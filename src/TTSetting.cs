@@ -1,0 +1,10 @@
+public enum TTSetting
+{
+	DemoMode,
+	ExternalDisplayMode,
+	ExternalDisplayIdentity,
+	CanvasResolution,
+	CanvasResolutionAuto,
+	CanvasAspect,
+	VideoCodec
+}
