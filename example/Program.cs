@@ -59,7 +59,7 @@ static class Program
 				theDisplayManager.SetExternalDisplayPin(int.Parse(theWords[1]));
 				break;
 			case "set":
-				TTGlobals.SetSetting(Enum.Parse<TTSetting>(theWords[1]), theWords[2]);
+				TTGlobals.SetSetting(Enum.Parse<TTSetting>(theWords[1]), string.Join(" ", theWords.Skip(2)));
 				break;
 			case "press":
 				GameObject.Find("Button" + theWords[1]).GetComponent<TTGuiButton>().OnPointerUp(new PointerEventData());
