@@ -32,7 +32,7 @@ static class Program
 			{
 				Execute(theWords, thePanel, theRecorder);
 			}
-			catch (Exception theException) when (theException is FormatException || theException is IndexOutOfRangeException || theException is ArgumentException || theException is NullReferenceException)
+			catch (Exception theException)
 			{
 				Console.WriteLine("cannot do that: " + theException.Message);
 			}
