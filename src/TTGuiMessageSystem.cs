@@ -11,23 +11,15 @@ public class TTGuiMessageSystem : KGFObject
 
 	public static void AddMessageStatic(TTGuiMessage theMessage, bool theIsError, string theSender)
 	{
-		KGFAccessor.GetObject<TTGuiMessageSystem>()?.AddMessage(theMessage, theIsError, theSender);
+		KGFAccessor.GetObject<TTGuiMessageSystem>()?.AddMessage(theMessage);
 	}
 
-	public void AddMessage(TTGuiMessage theMessage, bool theIsError, string theSender)
+	public void AddMessage(TTGuiMessage theMessage)
 	{
 		string theText = theMessage.itsSkipLocalization
 			? theMessage.itsMessage
 			: LocalizationSettings.StringDatabase.GetLocalizedStringAsync("General Localization Table", theMessage.itsMessage).Result;
 		itsMessages.Add(theText);
-		string theLine = $"[TTGuiMessageSystem] Toast{(string.IsNullOrEmpty(theSender) ? "" : " from " + theSender)}: {theText}";
-		if (theIsError)
-		{
-			Debug.LogError(theLine);
-		}
-		else
-		{
-			Debug.Log(theLine);
-		}
+		Debug.Log($"[TTGuiMessageSystem] Toast: {theText}");
 	}
 }

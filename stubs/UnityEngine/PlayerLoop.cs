@@ -36,7 +36,7 @@ namespace UnityEngine
 			{
 				foreach (Component theComponent in theObject.itsComponents)
 				{
-					if (theObject.activeSelf && theComponent is MonoBehaviour theBehaviour && theBehaviour.itsAwoken && theBehaviour.enabled)
+					if (theComponent is MonoBehaviour theBehaviour && theBehaviour.itsAwoken)
 					{
 						theBehaviours.Add(theBehaviour);
 					}
