@@ -869,7 +869,8 @@ public class TTDisplayManager : KGFObject, IInitializable, IDisplayManager, ITic
 
         if (itsCurrentDemoMode)
         {
-            // Remove all external display bindings when entering demo mode
+            // Remove the presenter and all external display bindings when entering demo mode
+            DisposeMacPresenter();
             ReleaseAllDisplayBindings();
         }
         else

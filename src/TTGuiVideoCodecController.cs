@@ -30,7 +30,7 @@ public class TTGuiVideoCodecController : TTGuiControl
 	public override void StartInternal()
 	{
 		base.StartInternal();
-		// Subscribed on every StartInternal call and never removed in this class.
+		// Static event: removed again in OnDestroy.
 		TTGlobals.EventLanguageChanged += HandleLanguageChanged;
 		
 		itsData = KGFAccessor.GetObject<TTData>();
@@ -69,6 +69,11 @@ public class TTGuiVideoCodecController : TTGuiControl
 	void HandleLanguageChanged(SystemLanguage obj)
 	{
 		
+	}
+
+	void OnDestroy()
+	{
+		TTGlobals.EventLanguageChanged -= HandleLanguageChanged;
 	}
 
 	void Start()

@@ -94,6 +94,7 @@ public class DisplayJobTests : StageTest
 		Assert.Empty(Manager.GetDisplayBindings());
 		Assert.False(ExternalCamera.enabled);
 		Assert.Equal(0, ExternalCamera.targetDisplay);
+		Assert.Empty(MacExternalDisplayPresenter.Alive);
 
 		Display.PlugMonitor(2, 1280, 720, 22);
 		Assert.Contains("Display connected in demo mode", Log);
@@ -101,6 +102,7 @@ public class DisplayJobTests : StageTest
 
 		TTGlobals.SetSetting(TTSetting.DemoMode, false);
 		Assert.Equal(new[] { 1 }, BoundIndexes());
+		Assert.Equal(11u, Assert.Single(MacExternalDisplayPresenter.Alive).CGDisplayID);
 	}
 
 	[Fact]
