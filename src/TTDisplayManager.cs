@@ -103,10 +103,10 @@ public class TTDisplayManager : KGFObject, IInitializable, IDisplayManager, ITic
 
     public void Initialize()
     {
-        // Register this DisplayManager implementation with the Locator (V2 Architecture)
+        // Register this DisplayManager implementation with the Locator
         Locator.Register<IDisplayManager>(this);
 
-        // Resolve dependencies via Locator (V2 Architecture)
+        // Resolve dependencies via Locator
         itsSceneGraphCameraManager = Locator.Resolve<ISceneGraphCameraManager>();
         itsViewportManager = Locator.Resolve<IViewportManager>();
         itsSceneGraph = KGFAccessor.GetObject<TTSceneGraph>();
