@@ -298,10 +298,10 @@ public class TTDisplayManager : KGFObject, IInitializable, IDisplayManager, ITic
             return persistedMode;
         }
 
-        var handlerList = _displayHandler.EnumerateConnectedDisplayIdentities();
-        for (int i = 0; i < handlerList.Count; i++)
+        var identities = _displayHandler.EnumerateConnectedDisplayIdentities();
+        for (int i = 0; i < identities.Count; i++)
         {
-            var identity = handlerList[i];
+            var identity = identities[i];
             if (identity == null) continue;
             if (identity.DeviceId != stored) continue;
 

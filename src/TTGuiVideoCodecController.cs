@@ -66,7 +66,7 @@ public class TTGuiVideoCodecController : TTGuiControl
 		}		
 	}
 
-	void HandleLanguageChanged(SystemLanguage obj)
+	void HandleLanguageChanged(SystemLanguage theLanguage)
 	{
 		
 	}
